@@ -19,6 +19,7 @@ namespace KSoMalegBD.ServiceReference {
         object AS_DataRequest(string ProviderName, object[] Data);
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKSoMalegWCF/AS_GetProviderNames", ReplyAction="http://kactus/IKSoMalegWCF/AS_GetProviderNamesResponse")]
+        [System.ServiceModel.ServiceKnownTypeAttribute(typeof(object[]))]
         object AS_GetProviderNames();
         
         [System.ServiceModel.OperationContractAttribute(Action="http://kactus/IKSoMalegWCF/AS_GetParams", ReplyAction="http://kactus/IKSoMalegWCF/AS_GetParamsResponse")]
