@@ -53,18 +53,9 @@ namespace KSoMalegBD
                     return ret;
                 }
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException exectimeout)
             {
-                InicializaServer();
-                object ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (ret == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return ret;
-                }
+                throw new System.Runtime.InteropServices.COMException(exectimeout.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -283,13 +274,13 @@ namespace KSoMalegBD
             {
                 p_data_out = 0;
                 p_txtError = cex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException exectimeout)
             {
                 p_data_out = 0;
                 p_txtError = exectimeout.Message;
-                return 0;
+                return 1;
             }
             catch (Exception eother)
             {
@@ -527,20 +518,9 @@ namespace KSoMalegBD
 
                 return I_ret;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException exectimeout)
             {
-                InicializaServer();
-                //Reintenta el mètodo
-
-                object[] objpdata_in;
-                objpdata_in = (object[])pDataIN;
-                object[] objpdata_out;
-
-                int I_ret = com.EjecutarSQL(objpdata_in, out objpdata_out, out pStError);
-
-                pDataOUT = objpdata_out;
-
-                return I_ret;
+                throw new System.Runtime.InteropServices.COMException(exectimeout.GetType().FullName + Message);
             }
             catch (Exception ex)
             {

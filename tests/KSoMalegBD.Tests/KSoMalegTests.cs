@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 
 namespace KSoMalegBD.Tests
 {
@@ -35,6 +37,14 @@ namespace KSoMalegBD.Tests
                 Assert.Equal("El usuario es obligatorio", error);
                 Assert.Equal(0, ksomaleg.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
                 Assert.Equal(new object[] { "ana" }, dataOut);
+            }
+            using (var unreachable = new KSoMaleg())
+            {
+                unreachable.Set_Appserver("127.0.0.1", ServerFixture.FreePort());
+                object dataOut;
+                string error;
+                Assert.Equal(1, unreachable.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+                Assert.NotEmpty(error);
             }
         }
 
@@ -159,7 +169,18 @@ namespace KSoMalegBD.Tests
                 Assert.Equal(0, sql.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
                 Assert.Equal(new object[] { "SELECT 1", "ana", null }, dataOut);
                 Assert.Equal(new object[0], records.AS_GetRecords("Empleados", -1, out recs, 0, null, ref parameters, ref owner));
+
+                // a write that timed out may have run on the server: it comes back as an error, not run again
+                foreach (var ksomaleg in new[] { sql, records })
+                    ((IContextChannel)typeof(KSoMaleg).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ksomaleg)).OperationTimeout = TimeSpan.Zero;
+                var sqlTimeout = Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "DELETE FROM EMPLEADOS" }, out dataOut, out error));
+                var updatesTimeout = Assert.Throws<COMException>(() => records.AS_ApplyUpdates("Empleados", new object[] { 1, "Ana" }, -1, out recs, ref owner));
+                Assert.StartsWith("System.TimeoutException", sqlTimeout.Message);
+                Assert.StartsWith("System.TimeoutException", updatesTimeout.Message);
             }
+            // mono's listener misses a connection made right after a channel is aborted: the stand-in starts anew
+            server.Stop();
+            server.Start();
         }
 
         [Fact]

@@ -14,11 +14,17 @@ namespace KSoMalegBD.Tests
 
         public ServerFixture()
         {
+            Port = FreePort();
+            Start();
+        }
+
+        public static string FreePort()
+        {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
             listener.Stop();
-            Start();
+            return port;
         }
 
         public void Start()
