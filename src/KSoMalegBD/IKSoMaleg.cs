@@ -9,7 +9,7 @@ namespace KSoMalegBD
     [ComVisible(true), Guid("E54318ED-DC49-46A5-B2BD-D97E50EADE11")]
     public interface IKSoMaleg
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

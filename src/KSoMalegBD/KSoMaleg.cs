@@ -15,8 +15,8 @@ namespace KSoMalegBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
         #region "MIDAS.APPSERVER"
         /*
@@ -295,7 +295,7 @@ namespace KSoMalegBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             int I_ret = ProgramLogin(g_data_in, out g_data_out, out g_Txterror);
             if (I_ret == 1)
             {
@@ -305,11 +305,11 @@ namespace KSoMalegBD
         }
         #endregion
         #region "Kactus2000"
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<ServiceReference.IKSoMalegWCF>(valueA, valueB).Channel;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            com = new ServiceWrapper<ServiceReference.IKSoMalegWCF>(pStServidor, pStPuerto).Channel;
         }
         public int Generic(object pDataIN, out object pDataOUT)
         {
